@@ -10,7 +10,7 @@ using UnityEngine;
 public class PlayerData
 {
     public static PlayerData activeFile;
-    public static SharedData sharedData;
+    public static SharedData sharedData = new SharedData();
     
     public SerializeableChosenOptions appearance;
     public int fileId;

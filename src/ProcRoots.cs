@@ -80,7 +80,7 @@ public class ProcRoots : MonoBehaviour
         if (PlayerData.activeFile.Kaizo)
             Random.InitState(seed);
 
-        if (Random.value < chanceOfSubRoot && maxIterations > 4 && iteration < maxIterations-3 && !Physics.CheckSphere(pos, 0.5f, growthLayerMask, QueryTriggerInteraction.Ignore))
+        if (Random.value < chanceOfSubRoot && maxIterations > 4 && iteration < maxIterations-3 && !Physics.CheckSphere(transform.TransformPoint(pos), 0.5f, growthLayerMask, QueryTriggerInteraction.Ignore))
         {
             int angleChange = Random.Range(-45, 45);
             Quaternion rootRot = Quaternion.Euler(0, angleChange, 0) * transform.rotation;

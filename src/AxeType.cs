@@ -1,0 +1,6 @@
+public enum AxeType
+{
+    Wood,
+    Stone,
+    Iron,
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HatSO : ScriptableObject
+{
+    public string displayName;
+}

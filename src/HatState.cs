@@ -1,0 +1,5 @@
+public enum HatState
+{
+    NotFound,
+    Found,
+}

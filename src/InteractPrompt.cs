@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InteractPrompt : MonoBehaviour
+{
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+    }
+}

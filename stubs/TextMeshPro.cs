@@ -1,0 +1,9 @@
+// Plain stand-in for TextMeshPro (TMPro): not the package, just enough for the game's code to run.
+namespace TMPro
+{
+    public class TMP_Text : UnityEngine.MonoBehaviour
+    {
+        public string text;
+        public void SetText(string value) => text = value;
+    }
+}
