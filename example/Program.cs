@@ -49,7 +49,7 @@ static void Run(string[] words)
             break;
         default:
             var name = words[0].Split('.');
-            var type = typeof(MainMenu).Assembly.GetType(name[0]);
+            var type = typeof(MainMenu).Assembly.GetType(name[0]) ?? typeof(Animator).Assembly.GetType("UnityEngine." + name[0]);
             var method = type.GetMethod(name[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var target = Engine.Live<Component>().FirstOrDefault(type.IsInstanceOfType) ?? type.GetFields().First(f => f.IsStatic && f.FieldType == type).GetValue(null);
             var values = method.GetParameters().Select((p, i) => i + 1 < words.Length ? Arg(p.ParameterType, words[i + 1]) : p.DefaultValue).ToArray();
@@ -78,7 +78,8 @@ static object Arg(Type type, string word)
 static void Print()
 {
     int n = 0;
-    Console.WriteLine($"scene: {SceneManager.GetActiveScene().name}; selected: {EventSystem.current.currentSelectedGameObject?.name}");
+    var selected = EventSystem.current.currentSelectedGameObject;
+    Console.WriteLine($"scene: {SceneManager.GetActiveScene().name}; selected: {(selected ? selected.name : "none")}");
     Console.WriteLine("shown: " + string.Join(", ", Engine.Live<Transform>().Select(t =>
         (t.GetComponent<CustomButton>() ? $"[{++n}] " : "") + t.gameObject.name + (t.GetComponent<TMP_Text>() is TMP_Text text && text ? $" \"{text.text}\"" : ""))));
 }

@@ -206,8 +206,7 @@ public static class Scenes
         hatMenu.SetActive(false);
         var coinCount = Text(Make("CoinCount", hatMenu), "");
         var hatList = Make("HatList", hatMenu);
-        var noHatBtn = HatButton("NoHatBtn", hatList);
-        noHatBtn.GetComponent<TMP_Text>().text = "No hat";
+        var noHatBtn = HatButton("NoHatBtn", hatList, "No hat");
         Button("HatsBackBtn", hatMenu, menu.ToFirstMenu);
 
         var settingsMenu = Add<SettingsMenu>("Settings", pause);
@@ -218,7 +217,7 @@ public static class Scenes
         prefabs.SetActive(false);
         Set(menu, "firstMenu", first, "quitConfirmMenu", quitConfirm, "defaultBtn", resumeBtn, "hatMenu", hatMenu, "hatDefaultBtn", noHatBtn,
             "settingsMenu", settingsMenu, "settingsDefaultBtn", settingsBtn, "quitConfirmDefaultBtn", quitConfirmBtn,
-            "hatList", hatList.transform, "hatBtnPrefab", HatButton("HatBtn", prefabs), "coinCount", coinCount,
+            "hatList", hatList.transform, "hatBtnPrefab", HatButton("HatBtn", prefabs, ""), "coinCount", coinCount,
             "treeBtn", treeBtn.gameObject, "attackTree", attackTree, "windUpPos", windUpPos);
     }
 
@@ -255,10 +254,10 @@ public static class Scenes
         return button;
     }
 
-    static HatBtn HatButton(string name, GameObject parent)
+    static HatBtn HatButton(string name, GameObject parent, string label)
     {
         var go = Make(name, parent);
-        return Set(go.AddComponent<HatBtn>(), "button", go.AddComponent<CustomButton>(), "label", Text(go, ""));
+        return Set(go.AddComponent<HatBtn>(), "button", go.AddComponent<CustomButton>(), "label", Text(go, label));
     }
 
     static UnityEvent Event(UnityAction call)

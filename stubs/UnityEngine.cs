@@ -31,7 +31,7 @@ namespace UnityEngine
             return c;
         }
         public static void Destroy(Object o) => Engine.dead.Add(o);
-        public static void DontDestroyOnLoad(Object o) => Engine.kept.Add(o is Component c ? c.gameObject : o);
+        public static void DontDestroyOnLoad(Object o) => Engine.kept.Add(o);
     }
 
     public class ScriptableObject : Object { }
@@ -85,7 +85,7 @@ namespace UnityEngine
         internal List<Transform> kids = new();
         public Vector3 localPosition, localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
-        public Transform parent { get => p; set => SetParent(value); }
+        public Transform parent => p;
         public Vector3 position { get => p == null ? localPosition : p.TransformPoint(localPosition); set => localPosition = p == null ? value : p.InverseTransformPoint(value); }
         public Quaternion rotation { get => p == null ? localRotation : p.rotation * localRotation; set => localRotation = p == null ? value : p.rotation.Inverse() * value; }
         public Vector3 forward => rotation * Vector3.forward;

@@ -17,7 +17,7 @@ public class JobTests : IDisposable
     public JobTests()
     {
         Console.SetOut(output);
-        PlayerData.sharedData = new SharedData();
+        typeof(PlayerData).TypeInitializer.Invoke(null, null);
     }
 
     public void Dispose() => Directory.Delete(dir, true);
@@ -185,13 +185,12 @@ public class JobTests : IDisposable
     public void PauseMenuOpensOnlyForALiveUnblockedPlayer()
     {
         Play();
-        Player.blockers.Add(Player);
-        Pause.Toggle();
-        Player.blockers.Clear();
-        Player.autoRespawn = false;
-        Player.Kill();
-        Pause.Toggle();
-        Assert.False(Pause.showing);
+        foreach (var refuse in new Action[] { () => Player.blockers.Add(Player), () => { Player.blockers.Clear(); Player.Kill(); }, () => PlayerController.instance = null })
+        {
+            refuse();
+            Pause.Toggle();
+            Assert.False(Pause.showing);
+        }
     }
 
     [Fact]
@@ -334,16 +333,17 @@ public class JobTests : IDisposable
     {
         Play();
         var rock = Find("RollingRock");
+        var anim = Player.anim;
         rock.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
         Scenes.Step();
-        Assert.True(Player.anim.GetBool("handsUp"));
-        Player.transform.rotation = Quaternion.Euler(0, 180, 0);
-        Scenes.Step();
-        Assert.False(Player.anim.GetBool("handsUp"));
-        Player.transform.rotation = Quaternion.identity;
+        Assert.True(anim.GetBool("handsUp"));
         rock.SendMessage("OnTriggerExit", Player.GetComponent<Collider>());
         Scenes.Step();
-        Assert.False(Player.anim.GetBool("handsUp"));
+        Assert.False(anim.GetBool("handsUp"));
+        rock.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+        Player.transform.rotation = Quaternion.Euler(0, 180, 0);
+        Scenes.Step();
+        Assert.False(anim.GetBool("handsUp"));
     }
 
     [Fact]
