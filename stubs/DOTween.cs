@@ -7,14 +7,14 @@ namespace DG.Tweening
 {
     public static class DOTween
     {
-        internal static List<(object target, Func<float, bool> step)> tweens = new();
+        internal static List<(UnityEngine.Object target, Func<float, bool> step)> tweens = new();
         internal static void Add(UnityEngine.Object target, float duration, Action<float> set)
         {
             float t = 0;
             tweens.Add((target, dt => { t += dt; set(t / duration); return t >= duration; }));
         }
-        internal static void Step(float dt) => tweens.RemoveAll(tw => !(UnityEngine.Object)tw.target || tw.step(dt));
-        public static void Kill(object target) => tweens.RemoveAll(tw => tw.target == target);
+        internal static void Step(float dt) => tweens.RemoveAll(tw => !tw.target || tw.step(dt));
+        public static void Kill(object target) => tweens.RemoveAll(tw => (object)tw.target == target);
     }
 
     public static class ShortcutExtensions
