@@ -61,8 +61,7 @@ static void Run(string[] words)
     Scenes.Step();
 }
 
-// Numbers, true/false and text as they are; an enum by its name; a scene object's name (or a hat's)
-// where a component is wanted; a number as the relative speed where a Collision is wanted.
+// A component or hat by its name; a Collision by its relative speed.
 static object Arg(Type type, string word)
 {
     if (type == typeof(Collision))

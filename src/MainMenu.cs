@@ -56,6 +56,11 @@ public class MainMenu : MonoBehaviour
         GameManager.instance.onSavesLoaded.AddListener(OnSavesLoaded);   
     }
 
+    void OnDestroy()
+    {
+        GameManager.instance.onSavesLoaded.RemoveListener(OnSavesLoaded);
+    }
+
     void OnSavesLoaded()
     {
         kaizoOption.gameObject.SetActive(PlayerData.sharedData.kaizoModeUnlocked);
@@ -84,8 +89,7 @@ public class MainMenu : MonoBehaviour
             
         // At 100 or more saves the Start button is hidden, capping how many new files can be made
         // from here.
-        if (saves.Count >= 100)
-            startBtn.gameObject.SetActive(false);
+        startBtn.gameObject.SetActive(saves.Count < 100);
     }
 
     public void ShowSavesList()

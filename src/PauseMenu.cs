@@ -182,9 +182,8 @@ public class PauseMenu : MonoBehaviour
 
     IEnumerator DoAttack()
     {
-        // The tweens take 1 second no matter what windUpTime is set to.
-        attackTree.DOAnchorPos(windUpPos.anchoredPosition, 1);
-        attackTree.DOScale(windUpPos.localScale, 1);
+        attackTree.DOAnchorPos(windUpPos.anchoredPosition, windUpTime);
+        attackTree.DOScale(windUpPos.localScale, windUpTime);
 
         yield return new WaitForSeconds(windUpTime + waitTime);
 

@@ -21,7 +21,7 @@ public class PlayerData
     public int coinCount;
     public bool kaizo;
     public bool Kaizo => kaizo || (SceneStuff.inst != null && SceneStuff.inst.forceKaizo);
-    public List<List<int>> deaths = new List<List<int>>();
+    public List<LevelDeaths> deaths = new List<LevelDeaths>();
     public List<string> coinsCollected = new List<string>();
     public List<AxeType> axesBroken = new List<AxeType>();
 
@@ -40,14 +40,18 @@ public class PlayerData
         // checkpoint, then one slot per checkpoint of the current scene.
         while(deaths.Count < level + 1)
         {
-            deaths.Add(new List<int>());
-            deaths.Last().Add(0);
+            deaths.Add(new LevelDeaths());
+            deaths.Last().slots.Add(0);
             for (int i = 0; i < SceneStuff.inst.checkpoints.Length; i++)
-                deaths.Last().Add(0);
+                deaths.Last().slots.Add(0);
         }
 
+        // A row padded in another scene may be short.
+        while (deaths[level].slots.Count < checkpoint + 2)
+            deaths[level].slots.Add(0);
+
         // checkpoint is -1 before any checkpoint is reached, so +1 maps it to slot 0.
-        deaths[level][checkpoint + 1]++;
+        deaths[level].slots[checkpoint + 1]++;
     }
 
     public void RecordAxeBreak(AxeType axeType)
@@ -65,18 +69,20 @@ public class PlayerData
         int level = GameManager.instance.currentLevel;
         while (deaths.Count < level + 1)
         {
-            deaths.Add(new List<int>());
-            deaths.Last().Add(0);
+            deaths.Add(new LevelDeaths());
+            deaths.Last().slots.Add(0);
             for (int i = 0; i < SceneStuff.inst.checkpoints.Length; i++)
-                deaths.Last().Add(0);
+                deaths.Last().slots.Add(0);
         }
 
         if (checkpoint == null)
-            return deaths[level].Sum();
+            return deaths[level].slots.Sum();
 
         // A checkpoint that is not in the scene's list gives -1, which counts as slot 0.
         int levelCheckpointId = SceneStuff.inst != null ? System.Array.IndexOf(SceneStuff.inst.checkpoints, checkpoint) : -1;
-        return deaths[level][levelCheckpointId + 1];
+        while (deaths[level].slots.Count < levelCheckpointId + 2)
+            deaths[level].slots.Add(0);
+        return deaths[level].slots[levelCheckpointId + 1];
     }
 
     public void SetHatState(HatSO hat, HatState state)
@@ -85,6 +91,15 @@ public class PlayerData
         if (id >= 0)
             hatStates[id] = state;
     }
+}
+
+/// <summary>
+/// A level's row: JsonUtility saves no list in a list.
+/// </summary>
+[System.Serializable]
+public class LevelDeaths
+{
+    public List<int> slots = new List<int>();
 }
 
 public class SharedData

@@ -188,6 +188,7 @@ public class ProcRoots : MonoBehaviour
         mesh.RecalculateBounds();
         mesh.RecalculateTangents();
 
+        Destroy(mf.mesh);
         mf.mesh = mesh;
     }
 }

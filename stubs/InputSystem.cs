@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's Input System package (UnityEngine.InputSystem): not the package, just enough for the game's code to run.
+// Plain stand-in for Unity's Input System package (UnityEngine.InputSystem): not the package.
 using System.Collections.Generic;
 using System.Linq;
 

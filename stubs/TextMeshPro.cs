@@ -1,4 +1,4 @@
-// Plain stand-in for TextMeshPro (TMPro): not the package, just enough for the game's code to run.
+// Plain stand-in for TextMeshPro (TMPro): not the package.
 namespace TMPro
 {
     public class TMP_Text : UnityEngine.MonoBehaviour

@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's uGUI package (UnityEngine.UI, UnityEngine.EventSystems): not the package, just enough for the game's code to run.
+// Plain stand-in for Unity's uGUI package (UnityEngine.UI, UnityEngine.EventSystems): not the package.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems

@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine (UnityEngine, .Events, .SceneManagement): not the engine, just enough for the game's code to run.
+// Plain stand-in for the Unity engine (UnityEngine, .Events, .SceneManagement): not the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +30,7 @@ namespace UnityEngine
             t.position = position; t.rotation = rotation;
             return c;
         }
-        public static void Destroy(Object o) => Engine.dead.Add(o);
+        public static void Destroy(Object o) { if (o) Engine.dead.Add(o); }
         public static void DontDestroyOnLoad(Object o) => Engine.kept.Add(o);
     }
 
@@ -455,6 +455,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new();
         public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (var l in listeners.ToList()) l(); }
     }

@@ -212,7 +212,7 @@ public class JobTests : IDisposable
         Pause.Toggle();
         Pause.ToMainMenu();
         Frames(400);
-        Assert.Equal(1, PlayerData.activeFile.deaths[0].Sum());
+        Assert.Equal(1, PlayerData.activeFile.deaths[0].slots.Sum());
     }
 
     [Fact]
@@ -238,14 +238,17 @@ public class JobTests : IDisposable
     {
         Play();
         var checkpoint = Get<SceneStuff>().checkpoints[1];
+        PlayerData.activeFile.RecordDeath(1);
+        PlayerData.activeFile.RecordDeath(0);
+        PlayerData.activeFile.checkpoint = 2;
         PlayerData.activeFile.RecordDeath(0);
         PlayerData.activeFile.checkpoint = 1;
         Player.Kill();
         Player.Kill();
-        Assert.Equal(new[] { 1, 0, 1 }, Saved(0).deaths[0]);
+        Assert.Equal(new[] { 1, 0, 1, 1 }, Saved(0).deaths[0].slots);
         Assert.Equal(1, Saved(0).DeathCount(checkpoint));
         Assert.Equal(1, Saved(0).DeathCount(new GameObject().AddComponent<Checkpoint>()));
-        Assert.Equal(2, Saved(0).DeathCount(null));
+        Assert.Equal(3, Saved(0).DeathCount(null));
         Frames(150);
         Assert.False(Player.dead);
         Assert.Equal(checkpoint.transform.position, Player.transform.position);
@@ -289,6 +292,10 @@ public class JobTests : IDisposable
         var subRoots = Engine.Live<ProcRoots>().Skip(1).ToList();
         Assert.NotEmpty(subRoots);
         Assert.All(subRoots, r => Assert.True(r.radius < Roots.radius && r.maxIterations <= Roots.maxIterations / 2));
+        var first = Engine.Live<MeshFilter>().SelectMany(m => m.mesh.vertices).ToList();
+        Play(kaizo: true);
+        Frames(30, 1);
+        Assert.Equal(first, Engine.Live<MeshFilter>().SelectMany(m => m.mesh.vertices));
     }
 
     [Fact]
@@ -301,17 +308,6 @@ public class JobTests : IDisposable
         Frames(30, 1);
         Assert.False(blocked);
         Assert.InRange(Roots.transform.TransformPoint(Roots.GetComponent<MeshFilter>().mesh.vertices[^1]).z, 6, 6.5f);
-    }
-
-    [Fact]
-    public void HarderModeGrowsTheSameRoots()
-    {
-        Play(kaizo: true);
-        Frames(30, 1);
-        var first = Engine.Live<MeshFilter>().SelectMany(m => m.mesh.vertices).ToList();
-        Play(kaizo: true);
-        Frames(30, 1);
-        Assert.Equal(first, Engine.Live<MeshFilter>().SelectMany(m => m.mesh.vertices));
     }
 
     [Fact]
