@@ -32,8 +32,8 @@ public class RollingRock : MonoBehaviour
             // The vector is not normalized, so the 0.3 threshold depends on distance as well as
             // facing angle.
             float dot = Vector3.Dot(playerInRange.transform.forward, pToO);
-            var handHeights = dot > 0.3f;
-            playerInRange.anim.SetBool("handsUp", handHeights);
+            var handsUp = dot > 0.3f;
+            playerInRange.anim.SetBool("handsUp", handsUp);
         }
     }
 }
